@@ -16,7 +16,7 @@ namespace robospot_camera_finder
         // Network ports
         private const int SEND_PORT = 7701;    // Port for sending Cam_Finder requests
         private const int RECEIVE_PORT = 7711; // Port for receiving camera responses
-        private const string BROADCAST_ADDRESS = "255.255.255.255";
+        private static readonly string BROADCAST_ADDRESS = Environment.GetEnvironmentVariable("CAM_FINDER_BROADCAST_ADDRESS") ?? "255.255.255.255";
         private const byte DEF_REQ_SCAN = 1;   // Program mode of a scan request
         private const byte RES_REQ_SCAN = 11;  // Program mode of a scan response
 

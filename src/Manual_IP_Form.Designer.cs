@@ -35,7 +35,9 @@ namespace robospot_camera_finder
             txtIPAddress.Location = new Point(12, 27);
             txtIPAddress.MaxLength = 14;
             txtIPAddress.Name = "txtIPAddress";
+#if NETCOREAPP
             txtIPAddress.PlaceholderText = "10.*.*.*";
+#endif
             txtIPAddress.Size = new Size(295, 23);
             txtIPAddress.TabIndex = 0;
             // 
