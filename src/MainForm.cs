@@ -26,6 +26,7 @@ namespace robospot_camera_finder
         private UdpClient? sendClient;
         private UdpClient? receiveClient;
         private bool isDiscovering = false;
+        private Task<UdpReceiveResult>? pending_receive;
         public string VERSION = "1.1.0";
         /// <summary>
         /// Property names are both the JSON keys in saved files and the DisplayMember and
@@ -413,8 +414,10 @@ namespace robospot_camera_finder
             {
                 while (DateTime.Now < endTime && isDiscovering)
                 {
-                    // Wait for response with timeout
-                    var receiveTask = receiveClient!.ReceiveAsync();
+                    // Wait for response with timeout. A receive that an earlier wait left pending,
+                    // in this discovery or the last one, is awaited again rather than replaced, so
+                    // at most one is pending and every datagram that arrives is processed.
+                    var receiveTask = pending_receive ??= receiveClient!.ReceiveAsync();
                     // The one-second wait lets the loop notice the deadline or a cleared
                     // isDiscovering even when no packets arrive.
                     var timeoutTask = Task.Delay(1000); // Check every second
@@ -423,6 +426,7 @@ namespace robospot_camera_finder
 
                     if (completedTask == receiveTask)
                     {
+                        pending_receive = null;
                         var result = await receiveTask;
                         ProcessCameraResponse(result.Buffer, result.RemoteEndPoint);
                     }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Reflection;
 
 namespace robospot_camera_finder.Tests
@@ -59,6 +60,20 @@ namespace robospot_camera_finder.Tests
             dialog.Controls.OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
             dialog.Controls.OfType<Button>().First(button => button.Text == "Save" || button.Text == "Open").PerformClick();
         });
+
+        /// <summary>
+        /// Starts stubs/camera.py on <paramref name="address"/> and waits until it answers scans.
+        /// </summary>
+        public static Process StartCamera(string address, string name, string serial)
+        {
+            string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/camera.py"));
+            Process camera = Process.Start(new ProcessStartInfo("python3", $"{script} {address} {name} {serial}") { UseShellExecute = false, RedirectStandardOutput = true })!;
+            camera.StandardOutput.ReadLine();
+            return camera;
+        }
+
+        public static void WaitForDiscovery(MainForm main_form) =>
+            WaitFor(() => Get<ToolStripStatusLabel>(main_form, "toolStripStatusLabel").Text.StartsWith("Discovery complete."), 20000);
 
         public static MainForm.Camera[] Cameras(MainForm main_form) =>
             Get<System.ComponentModel.BindingList<MainForm.Camera>>(main_form, "all_cameras").ToArray();
