@@ -12,7 +12,9 @@ TEARDOWN) for any URL: on PLAY it starts ffmpeg, which sends its moving test pat
 RTP to the client port given in SETUP, and it ends ffmpeg on TEARDOWN or when the connection
 closes.
 """
+import ctypes
 import re
+import signal
 import socket
 import socketserver
 import struct
@@ -28,6 +30,8 @@ REPLY_PORT = 7711
 PACKET = struct.Struct("<B18s18s16s16s16s20sBHB10sBHHHHHHB128sB")
 SCAN_REQUEST, SCAN_RESPONSE = 1, 11
 RTSP_PORT = 554
+PR_SET_PDEATHSIG = 1
+prctl = ctypes.CDLL(None, use_errno=True).prctl
 
 
 def field(text, size):
@@ -102,7 +106,10 @@ class RtspSession(socketserver.StreamRequestHandler):
             self.stream = subprocess.Popen(
                 ["ffmpeg", "-nostdin", "-loglevel", "error", "-re", "-f", "lavfi",
                  "-i", "testsrc=size=640x360:rate=15", "-c:v", "mpeg2video", "-f", "rtp_mpegts",
-                 f"rtp://{client}:{self.client_port}?localaddr={self.server.address}"])
+                 f"rtp://{client}:{self.client_port}?localaddr={self.server.address}"],
+                # ffmpeg ends with the thread that started it, so with the connection, even
+                # when the stand-in itself is killed.
+                preexec_fn=lambda: prctl(PR_SET_PDEATHSIG, signal.SIGTERM))
             extra.append("Session: %08x" % id(self))
         elif method == "TEARDOWN":
             self.stop_stream()
