@@ -74,18 +74,15 @@ namespace robospot_camera_finder.Tests
             foreach (byte[] reply in new[] {
                 Response(11, "SN-SHORT", "127.0.0.9", "Short", 261),
                 Response(1, "SN-REQ", "127.0.0.9", "Request"),
-                Response(11, "SN-X", "", "X"),
+                Response(11, "SN-X", "127.0.0.8", "X"),
                 Response(11, "SN-Z", "127.0.0.7", "Z"),
-                Response(11, "SN-X", "127.0.0.6", "Y") })
+                Response(11, "SN-X", "127.0.0.6", "Y"),
+                Response(11, "SN-W", "", "W") })
             {
                 sender.Send(reply, reply.Length, new IPEndPoint(IPAddress.Loopback, 7711));
             }
-            Ui.WaitFor(() => Entries().Contains("Y - (127.0.0.6)"));
-            Assert.Equal(new[] { "Y - (127.0.0.6)", "Z - (127.0.0.7)" }, Entries());
-
-            sender.Send(Response(11, "SN-W", "", "W"), 262, new IPEndPoint(IPAddress.Loopback, 7711));
             Ui.WaitFor(() => Entries().Length == 3);
-            Assert.Equal("W - (127.0.0.5)", Entries()[2]);
+            Assert.Equal(new[] { "Y - (127.0.0.6)", "Z - (127.0.0.7)", "W - (127.0.0.5)" }, Entries());
         }
     }
 }
