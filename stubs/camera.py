@@ -31,7 +31,7 @@ PACKET = struct.Struct("<B18s18s16s16s16s20sBHB10sBHHHHHHB128sB")
 SCAN_REQUEST, SCAN_RESPONSE = 1, 11
 RTSP_PORT = 554
 PR_SET_PDEATHSIG = 1
-prctl = ctypes.CDLL(None, use_errno=True).prctl
+prctl = ctypes.CDLL(None).prctl
 
 
 def field(text, size):

@@ -21,8 +21,6 @@ namespace robospot_camera_finder.Tests
 
         private void Camera(string address, string name, string serial) => cameras.Add(Ui.StartCamera(address, name, serial));
 
-        private string Status() => Ui.Get<ToolStripStatusLabel>(main_form!, "toolStripStatusLabel").Text;
-
         private string[] Entries() => Ui.Cameras(main_form!).Select(cam => cam.camera_name).ToArray();
 
         [Fact]
@@ -34,7 +32,7 @@ namespace robospot_camera_finder.Tests
             Ui.WaitForDiscovery(main_form);
 
             Assert.Equal(new[] { "CamA - (127.0.0.2)", "CamB - (127.0.0.3)" }, Entries().OrderBy(entry => entry));
-            Assert.Equal("Discovery complete. Found 2 cameras.", Status());
+            Assert.Equal("Discovery complete. Found 2 cameras.", Ui.Status(main_form));
         }
 
         [Fact]
@@ -48,7 +46,7 @@ namespace robospot_camera_finder.Tests
             Ui.WaitForDiscovery(main_form);
 
             Assert.Contains("CamB - (127.0.0.3)", Entries());
-            Assert.Equal("Discovery complete. Found 2 cameras.", Status());
+            Assert.Equal("Discovery complete. Found 2 cameras.", Ui.Status(main_form));
         }
 
         private static byte[] Response(byte mode, string serial, string ip, string name, int length = 262)

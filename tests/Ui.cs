@@ -72,8 +72,10 @@ namespace robospot_camera_finder.Tests
             return camera;
         }
 
+        public static string Status(MainForm main_form) => Get<ToolStripStatusLabel>(main_form, "toolStripStatusLabel").Text;
+
         public static void WaitForDiscovery(MainForm main_form) =>
-            WaitFor(() => Get<ToolStripStatusLabel>(main_form, "toolStripStatusLabel").Text.StartsWith("Discovery complete."), 20000);
+            WaitFor(() => Status(main_form).StartsWith("Discovery complete."), 20000);
 
         public static MainForm.Camera[] Cameras(MainForm main_form) =>
             Get<System.ComponentModel.BindingList<MainForm.Camera>>(main_form, "all_cameras").ToArray();
