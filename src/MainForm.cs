@@ -141,6 +141,10 @@ namespace robospot_camera_finder
             // Initialize UDP clients
             InitializeUdpClients();
 
+            // A reply can be processed before the constructor returns, when the send and the
+            // receive complete at once, and ProcessCameraResponse's Invoke needs the handle.
+            CreateHandle();
+
             // discover_cameras is async void. The constructor returns at its first await, and
             // discovery carries on while the form shows.
             discover_cameras();
