@@ -153,6 +153,8 @@ namespace robospot_camera_finder
         {
             try
             {
+                // A send client left by a failed setup is closed before it is replaced.
+                sendClient?.Close();
                 sendClient = new UdpClient();
                 sendClient.EnableBroadcast = true;
                 // Binding fails if the port is already taken. receiveClient then stays null, and
@@ -228,14 +230,28 @@ namespace robospot_camera_finder
 
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                //if a file has been selected, we open it and convert its json into our camera type
-                var cameras = JsonSerializer.Deserialize<List<Camera>>(File.ReadAllText(openFileDialog.FileName))!;
-
-                // Each loaded camera goes through add_camera, so loading merges into the current
-                // list by serial instead of replacing it.
-                foreach (var camera in cameras)
+                try
                 {
-                    add_camera(camera);
+                    //if a file has been selected, we open it and convert its json into our camera type
+                    var cameras = JsonSerializer.Deserialize<List<Camera>>(File.ReadAllText(openFileDialog.FileName));
+
+                    // A null list, entry or IP is refused before anything is added: add_camera and
+                    // the double-click handler read each entry's fields.
+                    if (cameras == null || cameras.Any(cam => cam?.camera_ip == null))
+                    {
+                        throw new JsonException("The file holds null where a camera or its IP is expected.");
+                    }
+
+                    // Each loaded camera goes through add_camera, so loading merges into the current
+                    // list by serial instead of replacing it.
+                    foreach (var camera in cameras)
+                    {
+                        add_camera(camera);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show($"Error loading cameras: {ex.Message}", "Load Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
@@ -480,7 +496,7 @@ namespace robospot_camera_finder
                         string cameraName = !string.IsNullOrEmpty(deviceName) ? deviceName : $"Camera {cameraIP}";
 
                         // Create camera object with available information
-                        Camera discoveredCamera = new Camera($"{deviceName} - ({cameraIP})", cameraIP, "MAC: " + macAddress, serial_number);
+                        Camera discoveredCamera = new Camera($"{cameraName} - ({cameraIP})", cameraIP, "MAC: " + macAddress, serial_number);
 
                         // Update UI from UI thread
                         this.Invoke(() =>

@@ -72,5 +72,22 @@ namespace robospot_camera_finder.Tests
 
             Assert.Equal(new[] { "Renamed", "Camera 10.1.1.2", "New" }, Ui.Cameras(main_form).Select(cam => cam.camera_name));
         }
+
+        [Fact]
+        public void Load_of_a_malformed_or_null_file_shows_an_error_and_adds_nothing()
+        {
+            AddManually("10.1.1.1");
+            foreach (string json in new[] { "not json", "null", "[{\"camera_name\": \"X\", \"camera_ip\": null}]" })
+            {
+                File.WriteAllText(file, json);
+                bool error_shown = false;
+                Ui.Answer("Load Error", dialog => { error_shown = true; dialog.Close(); });
+                Ui.AnswerFileDialog("Open", file);
+                Ui.Click(main_form, "loadToolStripMenuItem");
+
+                Assert.True(error_shown, json);
+                Assert.Equal(new[] { "Camera 10.1.1.1" }, Ui.Cameras(main_form).Select(cam => cam.camera_name));
+            }
+        }
     }
 }
