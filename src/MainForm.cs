@@ -372,7 +372,7 @@ namespace robospot_camera_finder
             DataPacketIPv4 packet = new DataPacketIPv4();
 
             // Initialize with safe helper method
-            packet.mode = 1; // Program Mode: scan request
+            packet.mode = DEF_REQ_SCAN; // Program Mode: scan request
             // The prefix takes 11 of the 17 usable bytes, so only the first 6 digits of the tick
             // count are sent.
             packet.packet_id = CreateStringField($"CAM_FINDER_{DateTime.Now.Ticks.ToString()}", 18);
@@ -475,8 +475,8 @@ namespace robospot_camera_finder
                 {
                     DataPacketIPv4 response = ByteArrayToStructure(data);
 
-                    // Check if this is a scan response (mode == 11)
-                    if (response.mode == 11)
+                    // Check if this is a scan response
+                    if (response.mode == RES_REQ_SCAN)
                     {
                         string cameraIP = ExtractString(response.ip_addr);
                         string deviceName = ExtractString(response.device_name);
