@@ -204,7 +204,7 @@ namespace robospot_camera_finder
                 toolStripStatusLabel.Text = "Loading camera...";
                 //we find the camera the user clicked on in the original array
                 var selected_camera = all_cameras
-                    .FirstOrDefault(cam => cam.camera_ip.ToString() == lbMain.SelectedValue.ToString());
+                    .FirstOrDefault(cam => cam.camera_ip == lbMain.SelectedValue.ToString());
 
                 // SelectedValue is the entry's camera_ip through ValueMember. If several entries
                 // share an IP, the first match in all_cameras is passed.
@@ -375,7 +375,7 @@ namespace robospot_camera_finder
             packet.mode = DEF_REQ_SCAN; // Program Mode: scan request
             // The prefix takes 11 of the 17 usable bytes, so only the first 6 digits of the tick
             // count are sent.
-            packet.packet_id = CreateStringField($"CAM_FINDER_{DateTime.Now.Ticks.ToString()}", 18);
+            packet.packet_id = CreateStringField($"CAM_FINDER_{DateTime.Now.Ticks}", 18);
 
             // Initialize all arrays with safe helper methods
             packet.mac_addr = new byte[18];
